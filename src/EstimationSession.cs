@@ -76,6 +76,7 @@ namespace AdaptivityCore {
         /// </summary>
         private List<IAdaptivityStage> stagePool = new List<IAdaptivityStage>();
         private int recordCounter = -1;
+        private List<object> records = new List<object>();
         private List<AdaptivityItem> answeredItems = new List<AdaptivityItem>();
         private List<AdaptivityItem> unansweredItems = new List<AdaptivityItem>();
         private List<AdaptivityItem> deniedItems = new List<AdaptivityItem>();
@@ -161,16 +162,17 @@ namespace AdaptivityCore {
 
             // if no items where answered yet, return an item near the current ability estimate
             if (this.answeredItems.Count == 0) {
-                bestItem = ChooseFirstItem(this.unansweredItems);
+                bestItem = ChooseFirstItem(stage == null ? this.unansweredItems : this.unansweredItems.Where(i => stage.GenItems(this.AbilityType).Contains(i)).ToList());
                 this.currentItem = bestItem;
                 return bestItem;
             }
 
             //evaluate criteria for every possible item with the value of the answered items and the potential candidate
-            var critMax = Double.MinValue;
+            var positive = this.criteria.IsPositiveOriented();
+            var critMax = positive ? Double.MinValue : Double.MaxValue;
             double crit = 0.0;
 
-            // Candidates are visited in random order, and only a strictly greater criterion
+            // Candidates are visited in random order, and only a strictly better criterion
             // replaces the best, so among equal scores the winner is random.
             var items = new List<int>(Enumerable.Range(0, this.unansweredItems.Count));
             var rand = new System.Random();
@@ -195,7 +197,7 @@ namespace AdaptivityCore {
 
 
                 crit = this.criteria.CalculateCriteria(itemsInWindow, this.CurrentAbility, item);
-                if (crit > critMax) {
+                if (positive ? crit > critMax : crit < critMax) {
                     critMax = crit;
                     bestItem = item;
                 }
@@ -282,9 +284,7 @@ namespace AdaptivityCore {
                 throw new InvalidOperationException("Illegal Operation! A memento item can never be denied! A memento item only represents an answer and not a chosen item representing a task!");
             }
 
-            // Counts against the whole pool, not the unanswered items, so answered items still
-            // count as deniable slots.
-            if (this.deniedItems.Count == this.itemPool.Count - 1) {
+            if (this.deniedItems.Count == this.unansweredItems.Count - 1) {
                 throw new InvalidOperationException("Cannot deny the last undenied Item! Please answer the current Item first.");
             }
 
@@ -366,14 +366,15 @@ namespace AdaptivityCore {
         /// </summary>
         /// <param name="stage">The stage.</param>
         public virtual void AddStageToPool(IAdaptivityStage stage) {
-            // Items added here get no PoolIdx and are not put into unansweredItems, so GetNextItem
-            // never offers them.
             if (!this.stagePool.Contains(stage)) {
+                stage.PoolIdx = this.stagePool.Count;
                 this.stagePool.Add(stage);
                 foreach (var item in stage.GenItems(this.AbilityType)) {
+                    item.PoolIdx = this.itemPool.Count;
                     this.itemPool.Add(item);
-
+                    this.unansweredItems.Add(item);
                 }
+                this.CalculateMinAndMaxDifficulty();
 
                 return;
             }
@@ -472,6 +473,7 @@ namespace AdaptivityCore {
         /// <param name="record">The record to be logged.</param>
         public void LogRecord(object record) {
             this.recordCounter++;
+            this.records.Add(record);
             if (record is ChangeItemRecord) {
                 this.ChangeItemRecords.Add((ChangeItemRecord)record);
             }
@@ -490,7 +492,7 @@ namespace AdaptivityCore {
         }
 
         public List<object> GetRecordsOrdered() {
-            return null;
+            return new List<object>(this.records);
         }
 
         /// <summary>

@@ -27,8 +27,8 @@ namespace AdaptivityCore {
         }
 
         private double FisherReduced(double a, double b, double c, double theta) {
-            // I = P'^2 / P * (1 - P), the information of one item.
-            return (Math.Pow(this.PiDerivation(a, b, c, theta), 2) / this.Pi(a, b, c, theta)) * (1 - this.Pi(a, b, c, theta));
+            // I = P'^2 / (P * (1 - P)), the information of one item.
+            return Math.Pow(this.PiDerivation(a, b, c, theta), 2) / (this.Pi(a, b, c, theta) * (1 - this.Pi(a, b, c, theta)));
         }
 
         /// <summary>
@@ -40,13 +40,11 @@ namespace AdaptivityCore {
         /// <param name="c">the guessing probability</param>
         /// <param name="theta">the current ability estimate</param>
         private double Pi(double a, double b, double c, double theta) {
-            // (c + (1 - c)) is always 1, so this is the plain 2PL logistic and c has no effect
-            // here.
-            return (c + (1 - c)) * (Math.Exp(a * (theta - b)) / (1 + Math.Exp(a * (theta - b))));
+            return c + (1 - c) * (Math.Exp(a * (theta - b)) / (1 + Math.Exp(a * (theta - b))));
         }
 
         private double PiDerivation(double a, double b, double c, double theta) {
-            return -1 * a * (c - 1) * Math.Pow(Math.Exp(1), a * (theta - b) / Math.Pow(Math.Pow(Math.Exp(1), a * (theta - b)) + 1, 2));
+            return -1 * a * (c - 1) * Math.Pow(Math.Exp(1), a * (theta - b)) / Math.Pow(Math.Pow(Math.Exp(1), a * (theta - b)) + 1, 2);
         }
     }
 }

@@ -54,23 +54,6 @@ namespace AdaptivityCore
         List<IAdaptivityStage> GenerateStages();
     }
     /// <summary>
-    /// IsPositiveOriented tells the selector whether a higher criterion value marks a better next
-    /// item or a lower one.
-    /// </summary>
-    public interface IInformationCriteria
-    {
-        double CalculateCriteria(List<AdaptivityItem> answeredItems, float currentAbility, AdaptivityItem nextItem);
-        bool IsPositiveOriented();
-    }
-    public interface IAbilityEstimator
-    {
-        double EstimateAbility(List<AdaptivityItem> answeredItems, double initialAbility);
-        /// <summary>
-        /// Bounds given in difficulty units that the estimator may use to limit its result.
-        /// </summary>
-        void SetDifficultyBounds(double minDifficulty, double maxDifficulty);
-    }
-    /// <summary>
     /// Values are serialized by their number, so insert new members only at the end; reordering
     /// changes what stored data means.
     /// </summary>
