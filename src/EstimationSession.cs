@@ -207,8 +207,9 @@ namespace AdaptivityCore {
 
             //this is the last item to be returned in the next function call
             this.currentItem = bestItem;
-            // If every candidate was filtered out, bestItem stays null and this line throws
-            // NullReferenceException.
+            if (bestItem == null) {
+                throw new InvalidOperationException("No selectable item left! Every unanswered item is denied or outside the given stage.");
+            }
             if (currentItem.MementoItem) {
                 throw new InvalidOperationException("Illegal State! A memento item should never be chosen by getNextItem()! The itempool seems to be corrupted.");
             }

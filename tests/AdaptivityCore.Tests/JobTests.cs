@@ -99,6 +99,8 @@ namespace AdaptivityCore.Tests {
             Assert.Equal(6f, session.CurrentAbility);
             Assert.Equal(added.Items[0], session.GetNextItem());
             Assert.Equal(first.Items[0], session.GetNextItem(first));
+            session.AnswerItem(AnswerState.Success, first.Items[0]);
+            Assert.Throws<InvalidOperationException>(() => session.GetNextItem(first));
             Assert.Equal(1, added.PoolIdx);
             session.RecordAllDifficulties();
             Assert.Throws<InvalidOperationException>(() => session.SetStagePool(new List<IAdaptivityStage> { added }));
@@ -178,7 +180,7 @@ namespace AdaptivityCore.Tests {
             Assert.Throws<ArgumentException>(() => estimator.EstimateAbility(new List<AdaptivityItem> { Item(5, AnswerState.Unanswered) }, 5));
 
             var likelihood = IRTUtility.LogLikelihood(0, new List<AdaptivityItem> { Item(1), Item(0, AnswerState.Failed) });
-            Assert.Equal(1 / (1 + Math.E) + 0.5, likelihood, 5);
+            Assert.Equal(Math.Log(1 / (1 + Math.E)) + Math.Log(0.5), likelihood, 5);
         }
     }
 }
