@@ -162,7 +162,7 @@ namespace AdaptivityCore {
 
             // if no items where answered yet, return an item near the current ability estimate
             if (this.answeredItems.Count == 0) {
-                bestItem = ChooseFirstItem(stage == null ? this.unansweredItems : this.unansweredItems.Where(i => stage.GenItems(this.AbilityType).Contains(i)).ToList());
+                bestItem = ChooseFirstItem(stage == null ? this.unansweredItems : this.unansweredItems.Intersect(stage.GenItems(this.AbilityType)).ToList());
                 this.currentItem = bestItem;
                 return bestItem;
             }
