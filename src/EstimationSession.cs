@@ -45,7 +45,7 @@ namespace AdaptivityCore {
         public string Guid = "";
         [SerializeField]
         public bool NormalizationActive;
-        private DifficultyMapper @mapper;
+        private DifficultyMapper mapper;
 
         [SerializeField]
         public List<ChangeItemRecord> ChangeItemRecords = new List<ChangeItemRecord>();
@@ -71,10 +71,10 @@ namespace AdaptivityCore {
         [SerializeField]
         public List<string> PreNormalizeDifficultyRecords = new List<string>();
 
+        private List<IAdaptivityStage> stagePool = new List<IAdaptivityStage>();
         /// <summary>
         /// Incremented for every logged record and otherwise unread here.
         /// </summary>
-        private List<IAdaptivityStage> stagePool = new List<IAdaptivityStage>();
         private int recordCounter = -1;
         private List<object> records = new List<object>();
         private List<AdaptivityItem> answeredItems = new List<AdaptivityItem>();
@@ -250,7 +250,7 @@ namespace AdaptivityCore {
 
                 // The mapper is created once from the bounds at that moment and reused on later
                 // calls.
-                if (this.@mapper == null) {
+                if (this.mapper == null) {
                     this.mapper = new DifficultyMapper(Convert.ToDouble(this.MinDifficulty), Convert.ToDouble(this.MaxDifficulty), this.LowerBound, this.UpperBound);
                 }
 
@@ -385,17 +385,17 @@ namespace AdaptivityCore {
         public void RecordAllDifficulties() {
 
             //wrap the difficulties in extra lists
-            var ItemDifficulties = new List<ItemDifficultyRecord>();
+            var itemDifficulties = new List<ItemDifficultyRecord>();
 
             foreach (var item in itemPool) {
                 if (item.PoolIdx < 0) {
                     throw new InvalidOperationException("Item with no valid pool index was found! The Itempool seems to corrupted!");
                 }
-                ItemDifficulties.Add(new ItemDifficultyRecord() { ItemId = item.PoolIdx, Difficulty = item.Difficulty });
+                itemDifficulties.Add(new ItemDifficultyRecord() { ItemId = item.PoolIdx, Difficulty = item.Difficulty });
             }
 
             //create a report record of the difficulty change of all items
-            var logRecord = new RecalcItemParamRecord(ItemDifficulties);
+            var logRecord = new RecalcItemParamRecord(itemDifficulties);
             this.LogRecord(logRecord);
         }
         /// <summary>
@@ -437,15 +437,15 @@ namespace AdaptivityCore {
             // offered again; only a success removes it from the selection.
             bool logAsReport = (outcome == AdaptivityItem.AnswerState.Failed);
             if (logAsReport) {
-                var item1 = new AdaptivityItem();
-                item1.MementoItem = true;
-                item1.Difficulty = ansItem.Difficulty;
-                item1.DiscriminatingPower = ansItem.DiscriminatingPower;
-                item1.GuessingProbability = ansItem.GuessingProbability;
-                item1.Outcome = outcome;
-                item1.TaskId = ansItem.TaskId;
-                item1.PoolIdx = ansItem.PoolIdx;
-                this.answeredItems.Add(item1);
+                var memento = new AdaptivityItem();
+                memento.MementoItem = true;
+                memento.Difficulty = ansItem.Difficulty;
+                memento.DiscriminatingPower = ansItem.DiscriminatingPower;
+                memento.GuessingProbability = ansItem.GuessingProbability;
+                memento.Outcome = outcome;
+                memento.TaskId = ansItem.TaskId;
+                memento.PoolIdx = ansItem.PoolIdx;
+                this.answeredItems.Add(memento);
             }
             else {
                 ansItem.Outcome = outcome;
@@ -502,8 +502,8 @@ namespace AdaptivityCore {
         /// <see cref="IAdaptivityStage.UpdateItemParameter"/>
         /// </summary>
         public void UpdateItemParameter() {
-            foreach (IAdaptivityStage isp in this.stagePool) {
-                isp.UpdateItemParameter(this.AbilityType);
+            foreach (IAdaptivityStage stage in this.stagePool) {
+                stage.UpdateItemParameter(this.AbilityType);
             }
 
             // With normalization the estimator is bounded by the fixed target range, not by the
@@ -527,9 +527,9 @@ namespace AdaptivityCore {
             return false;
         }
 
-        private bool IsItemAnswered(AdaptivityItem obj) {
+        private bool IsItemAnswered(AdaptivityItem item) {
             // Relies on Failed and Success being the only non-negative AnswerState values.
-            return obj.Outcome >= 0;
+            return item.Outcome >= 0;
         }
 
         private List<AdaptivityItem> GetItemsInItemWindow(List<AdaptivityItem> allItems, int? window) {
@@ -543,9 +543,9 @@ namespace AdaptivityCore {
             }
         }
 
-        private bool IsItemWithIDInStage(IAdaptivityStage stage, AdaptivityItem mementoItem) {
+        private bool IsItemWithIDInStage(IAdaptivityStage stage, AdaptivityItem candidate) {
             foreach (var item in stage.GenItems(this.AbilityType)) {
-                if (mementoItem.PoolIdx.Equals(item.PoolIdx)) {
+                if (candidate.PoolIdx.Equals(item.PoolIdx)) {
                     return true;
                 }
             }
