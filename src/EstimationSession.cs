@@ -35,7 +35,7 @@ namespace AdaptivityCore {
         [SerializeField]
         public double MinDifficulty = Double.MaxValue;
 
-        private List<AdaptivityItem> itemPool = new System.Collections.Generic.List<AdaptivityItem>();
+        private List<AdaptivityItem> itemPool = new List<AdaptivityItem>();
         [SerializeField]
         public double UpperBound = 10.0f;
         [SerializeField]
@@ -251,12 +251,12 @@ namespace AdaptivityCore {
                 // The mapper is created once from the bounds at that moment and reused on later
                 // calls.
                 if (this.mapper == null) {
-                    this.mapper = new DifficultyMapper(Convert.ToDouble(this.MinDifficulty), Convert.ToDouble(this.MaxDifficulty), this.LowerBound, this.UpperBound);
+                    this.mapper = new DifficultyMapper(this.MinDifficulty, this.MaxDifficulty, this.LowerBound, this.UpperBound);
                 }
 
                 foreach (var item in this.itemPool) {
 
-                    item.Difficulty = (float)this.mapper.Map(Convert.ToDouble(item.Difficulty));
+                    item.Difficulty = this.mapper.Map(item.Difficulty);
                 }
 
                 // After mapping, the bounds become the output range, so a repeated call maps
@@ -604,7 +604,7 @@ namespace AdaptivityCore {
             toBeUnAnswered.ForEach(item => {
                 this.UnAnswerItem(item);
             });
-            this.CurrentAbility = (float)this.estimator.EstimateAbility(itemsInWindow, Convert.ToDouble(this.CurrentAbility));
+            this.CurrentAbility = (float)this.estimator.EstimateAbility(itemsInWindow, this.CurrentAbility);
 
             return this.CurrentAbility;
         }

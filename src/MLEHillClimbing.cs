@@ -166,7 +166,7 @@ namespace AdaptivityCore {
                     return new List<double> { start };
                 }
                 // num samples include both ends: start 0, stop 1, num 10 gives a step of 1/9.
-                var step = (stop - start) / ((float)num - 1);
+                var step = (stop - start) / (num - 1);
                 result = this.Arange(0, num).Select(v => v * step + start).ToList();
             }
             else {
