@@ -67,10 +67,9 @@ namespace AdaptivityCore {
                 throw new ArgumentException("The value of input must be in the range [inputFrom ... inputTo]");
             }
 
-            double _deltaToOrgFrom = input - inputFrom;
-            double _ratio = _deltaToOrgFrom / inputToAbs;
-            double _newVal = (outputToAbs * _ratio) + outputFrom;
-            return _newVal;
+            double deltaToInputFrom = input - inputFrom;
+            double ratio = deltaToInputFrom / inputToAbs;
+            return (outputToAbs * ratio) + outputFrom;
         }
 
         /// <summary>Maps the given input to the new range</summary>

@@ -92,8 +92,9 @@ namespace AdaptivityCore {
             var absMax = Double.NegativeInfinity;
             var best = Double.NegativeInfinity;
 
-            //number of steps during MLE for the ability estimation
-            int n = 6;
+            // Decimal precision of the estimate: a new best within 10^-precisionDigits of the last
+            // best ends the search.
+            int precisionDigits = 6;
             // Each of 10 passes samples 10 points and narrows to one step on either side of the
             // best, e.g. range [2, 6] gives step 4/9, then [best - 0.44, best + 0.44].
             for (int j = 0; j < 10; j++) {
@@ -110,7 +111,7 @@ namespace AdaptivityCore {
 
                     lastLL = ll;
                     if (ll > absMax) {
-                        if (Math.Abs(best - candidate) < Math.Pow(10, -1 * n)) {
+                        if (Math.Abs(best - candidate) < Math.Pow(10, -1 * precisionDigits)) {
                             return candidate;
                         }
                         else {
